@@ -1,0 +1,18 @@
+using UnityEngine;
+
+/// <summary>
+/// Decides an enemy's target part and skill; the owning entity is assigned when that enemy starts.
+/// </summary>
+public abstract class CombatAI: ScriptableObject
+{
+    protected CombatEntity m_combatEntity;
+
+    public abstract BodyPart ChooseTarget();
+    public abstract Skill ChooseSkill();
+
+    public CombatEntity CEntity
+    {
+        get => m_combatEntity;
+        set => m_combatEntity=value;
+    }
+}
