@@ -158,7 +158,7 @@ public class CombatManager : MonoBehaviour
     /// </summary>
     public bool ExecuteAction(Action action, CombatEntity caster, BodyPart target)
     {
-        if (action.possibleTarget != Target.OneBodyPart) throw new ArgumentException("Action has possibleTarget of " + action.possibleTarget + "but a BodyPart was provided as targets.");
+        if (action.possibleTarget != PossibleTarget.BodyPart) throw new ArgumentException("Action has possibleTarget of " + action.possibleTarget + "but a BodyPart was provided as targets.");
         
         // A part with no criticals defends with its own stats; otherwise the whole entity's core
         // stats are used.

@@ -33,7 +33,7 @@ public class Controller : MonoBehaviour
     void Awake()
     {
         // Built in Awake so the inventory already exists when other objects run their Start.
-        inventory = new Inventory(m_inventorySlotSize, m_inventorySlotCount, definedInventory: false, Inventory.FilterMode.None, filterCatalogue: null);
+        inventory = new Inventory(m_inventorySlotSize, m_inventorySlotCount, repeatingSlots: false, Inventory.FilterMode.None, filter: null);
     }
 
     void Start()
