@@ -34,9 +34,9 @@ public abstract class CombatEntity : MonoBehaviour
         }
         m_core = tCore;
 
-        // True means one critical loss kills, so the counter starts at 1; false needs every
-        // critical gone. This is the reverse of what the tooltip describes.
-        m_criticalCount = m_needsAllCriticals ? 1 : m_core.CountCriticals();
+        // True needs every critical gone, so the counter starts at their number; false means one
+        // critical loss kills, as the tooltip describes.
+        m_criticalCount = m_needsAllCriticals ? m_core.CountCriticals() : 1;
     }
 
     public BodyPart Core

@@ -18,8 +18,8 @@ public class CombatManager : MonoBehaviour
 
     [HideInInspector] public List<CombatEntity> Enemies = new();
     /// <summary>
-    /// -1 is the player's turn; 0 and up index Enemies. Every change goes through changeTurn, which
-    /// increments first.
+    /// -1 is the player's turn; 0 and up index Enemies. StartEncounter resets it; every other change
+    /// goes through changeTurn, which increments first.
     /// </summary>
     private int m_currentTurn = -1; // -1 = player turn, 0 = first enemy
     private float m_turnTimer;
@@ -70,6 +70,9 @@ public class CombatManager : MonoBehaviour
     /// </summary>
     public void StartEncounter(List<CombatEntity> enemies)
     {
+        // A new fight starts on the player's turn with only its own enemies.
+        m_currentTurn = -1;
+        Enemies.Clear();
         Player.Prepare();
 
         Quaternion rot = Player.transform.rotation;
@@ -137,12 +140,13 @@ public class CombatManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Each target rolls its own hit. The result is true when at least one target was affected.
+    /// Each target rolls its own hit. The result is true when at least one target was affected. The
+    /// loop runs over a copy, since a target that dies removes itself from Enemies.
     /// </summary>
     public bool ExecuteAction(Action action, CombatEntity caster, List<CombatEntity> targets)
     {
         bool successfullyApplied = false;
-        foreach (CombatEntity target in targets)
+        foreach (CombatEntity target in new List<CombatEntity>(targets))
         {
             if (ExecuteAction(action, caster, target))
             {

@@ -56,10 +56,13 @@ public class CombatPlayer : CombatEntity {
     {
     }
 
+    /// <summary>
+    /// A lost fight ends by loading build index 0, as EndLevel does at the end of a level.
+    /// </summary>
     public override void Die()
     {
         CombatManager.Instance.m_combatEnded?.Invoke();
-        throw new NotImplementedException();
+        UnityEngine.SceneManagement.SceneManager.LoadScene(0);
     }
 
     public void Prepare()

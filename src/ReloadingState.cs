@@ -5,8 +5,8 @@ using UnityEngine.InputSystem;
 public class ReloadingState : MonoBehaviour
 {
     /// <summary>
-    /// The sweet spot is a fraction of the sweep. The leeway is compared in seconds in OnReload but
-    /// sets the marker width as a fraction of the slider.
+    /// The sweet spot and the leeway are fractions of the sweep, both for the marker and in
+    /// OnReload.
     /// </summary>
     [SerializeField, Range(0f, 1f)] float m_sweetSpot;
     [SerializeField, Range(0f, 0.5f)] float m_leeway;
@@ -117,10 +117,10 @@ public class ReloadingState : MonoBehaviour
         if (m_status != Status.ZeroToOne) { return; }
 
         // Here the player click on button, so if the time is in the success timing, then win the reload
-        if (Mathf.Abs(m_0to1Time * m_sweetSpot - m_timer) <= m_leeway)
+        if (Mathf.Abs(m_0to1Time * m_sweetSpot - m_timer) <= m_0to1Time * m_leeway)
         {
-            // With m_0to1Time 2, m_sweetSpot 0.5 and m_leeway 0.1, a press between 0.9 and 1.1
-            // seconds lands here.
+            // With m_0to1Time 2, m_sweetSpot 0.5 and m_leeway 0.1, a press between 0.8 and 1.2
+            // seconds lands here, the window the marker shows.
             m_success = true;
             m_successNotifier.gameObject.SetActive(true);
         }
