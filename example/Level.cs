@@ -220,7 +220,7 @@ public class Level
         Host.Add<StatusEffectDisplay>(combatHud, "m_stunDisplayPool", stunPool);
     }
 
-    static Interactable Thing(string name, Vector3 position, Interactable.InteractableType type, params object[] fields)
+    public static Interactable Thing(string name, Vector3 position, Interactable.InteractableType type, params object[] fields)
     {
         var go = Host.Make(name, null, false, tag: "Interactable");
         go.transform.position = position;

@@ -73,14 +73,15 @@ public class Interactable : MonoBehaviour
 
             case InteractableType.Item:
                 int remainingItems = player.Inventory.AddItem(item, amount);
-                // The pickup is destroyed only when AddItem returns zero or less.
+                // The pickup is destroyed only when AddItem returns zero or less; otherwise it keeps
+                // what the inventory could not take.
                 if (remainingItems <= 0)
                 {
                     Destroy(gameObject);
                 }
                 else
                 {
-                    amount -= remainingItems;
+                    amount = remainingItems;
                 }
                 break;
         }

@@ -67,6 +67,26 @@ public static class Play
         Host.Frame();
     }
 
+    /// <summary>Holds a key for one frame, then lets the move finish.</summary>
+    public static void Step(KeyCode key)
+    {
+        Host.Press(key);
+        Host.Frame();
+        Host.Release(key);
+        Host.Frame(100);
+    }
+
+    /// <summary>Puts the mouse on an object and presses E, or clicks the left button.</summary>
+    public static void Use(Component target, bool click = false)
+    {
+        Host.PointAt(target.transform.position);
+        if (click) { Host.MouseButton(0); }
+        else { Host.Press(KeyCode.E); }
+        Host.Frame();
+        Host.Release(KeyCode.E);
+        Host.Frame();
+    }
+
     public static List<SlotRenderer> Slots(Component renderer) => renderer.GetComponentsInChildren<SlotRenderer>().ToList();
 
     public static string Text(Component c) => c.GetComponent<TextMeshProUGUI>().text;
