@@ -192,11 +192,11 @@ public class MapDraw : MonoBehaviour, IPointerClickHandler
     }
 
     /// <summary>
-    /// First argument indexes the row list, matching [j][i] storage.
+    /// Reads row YCoord, column XCoord, matching [j][i] storage.
     /// </summary>
     public Vector2Int GetCenterByTile(int XCoord, int YCoord)
     {
-        return m_TileList[XCoord][YCoord].m_Center;
+        return m_TileList[YCoord][XCoord].m_Center;
     }
 
     public Tile GetTileByPixelCoords(int XCoord, int YCoord)
@@ -226,9 +226,8 @@ public class MapDraw : MonoBehaviour, IPointerClickHandler
         {
             return new Tile(true);
         }
-        // Indexes [XCoord][YCoord], while SetTileByTileCoords writes [y][x]; the two agree only on
-        // the diagonal.
-        return m_TileList[XCoord][YCoord];
+        // Row YCoord, column XCoord, as SetTileByTileCoords writes [y][x].
+        return m_TileList[YCoord][XCoord];
     }
     /// <summary>
     /// Out-of-range coordinates are ignored. Tile is a struct, so this write-back is what persists
