@@ -54,6 +54,39 @@ public class Level
         return part;
     }
 
+    public static void Aim(Transform target)
+    {
+        Host.PointAt(target.position);
+        Host.Frame();
+    }
+
+    public static void Fire(Level level, Transform target)
+    {
+        Aim(target);
+        Host.Trigger(level.Input, "Fire");
+        Host.Frame();
+    }
+
+    /// <summary>Holds a key for one frame, then lets the move finish.</summary>
+    public static void Step(KeyCode key)
+    {
+        Host.Press(key);
+        Host.Frame();
+        Host.Release(key);
+        Host.Frame(100);
+    }
+
+    /// <summary>Puts the mouse on an object and presses E, or clicks the left button.</summary>
+    public static void Use(Component target, bool click = false)
+    {
+        Host.PointAt(target.transform.position);
+        if (click) { Host.MouseButton(0); }
+        else { Host.Press(KeyCode.E); }
+        Host.Frame();
+        Host.Release(KeyCode.E);
+        Host.Frame();
+    }
+
     public static Level Build()
     {
         var l = new Level();

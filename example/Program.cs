@@ -29,10 +29,8 @@ for (int round = 1; round <= 20 && manager.Enemies.Count > 0; round++)
 {
     for (int i = 0; i < 300 && !level.Aiming.activeInHierarchy; i++) { Host.Frame(); }
     var part = manager.Enemies[0].GetComponentsInChildren<BodyPart>().Last();
-    Host.PointAt(part.transform.position);
-    Host.Frame(2);
-    Host.Trigger(level.Input, "Fire");
     Host.Frame();
+    Level.Fire(level, part.transform);
     Say($"round {round}: fired a dart at the {part.name}, now {part.ThisStats.currHealth}/{part.ThisStats.maxHealth}");
     if (manager.Enemies.Count == 0) { break; }
     var shown = level.WaitingState.GetComponentsInChildren<SkillDisplay>().LastOrDefault();
@@ -64,19 +62,12 @@ void Say(string line) => Console.WriteLine("> " + line);
 
 void Step(KeyCode key, Func<string> what)
 {
-    Host.Press(key);
-    Host.Frame();
-    Host.Release(key);
-    Host.Frame(100);
+    Level.Step(key);
     Say(what());
 }
 
 void Use(Interactable target, string what)
 {
-    Host.PointAt(target.transform.position);
-    Host.Press(KeyCode.E);
-    Host.Frame();
-    Host.Release(KeyCode.E);
-    Host.Frame();
+    Level.Use(target);
     Say(what);
 }

@@ -27,7 +27,7 @@ public class CombatTests
         Assert.All(enemies, e => Assert.InRange(e.transform.position.z, 2.9f, 3.1f));
         Assert.True(l.Aiming.activeInHierarchy);
 
-        Play.Fire(l, enemies[0].Core.transform);
+        Level.Fire(l, enemies[0].Core.transform);
         Assert.Equal("0", l.TurnLabel.text);
         Assert.True(l.WaitingState.activeInHierarchy);
         Host.Seconds(1.05f);
@@ -43,12 +43,12 @@ public class CombatTests
         var l = Play.Fight();
         Play.Sure(l.Dart.associatedSkill);
         Play.Weaken(Play.Manager.Enemies[0]);
-        Play.Fire(l, Play.Head());
+        Level.Fire(l, Play.Head());
         Host.Frame(2);
         Play.Fight(1, l);
         Assert.Single(Play.Manager.Enemies);
         Assert.True(l.Aiming.activeInHierarchy);
-        Play.Fire(l, Play.Head());
+        Level.Fire(l, Play.Head());
         Assert.True(l.WaitingState.activeInHierarchy);
     }
 
@@ -65,7 +65,7 @@ public class CombatTests
             Host.MouseAt(sky);
             Host.Frame();
             Assert.DoesNotContain(parts, Selected);
-            Play.Aim(head.transform);
+            Level.Aim(head.transform);
             Assert.Equal(count, parts.Count(Selected));
             Assert.True(Selected(head));
         }
@@ -110,7 +110,7 @@ public class CombatTests
         var rat = (CombatEnemy)Play.Manager.Enemies[0];
         Play.Sure(rat.GetSkills().ToArray());
         l.Dart.associatedSkill.actions[0].hitChance = 0f;
-        Play.Fire(l, Play.Head());
+        Level.Fire(l, Play.Head());
         Assert.True(l.WaitingState.activeInHierarchy);
         Assert.True(l.TurnArrow.gameObject.activeSelf);
         var shown = l.WaitingState.GetComponentsInChildren<SkillDisplay>().Single();
@@ -122,7 +122,7 @@ public class CombatTests
         Assert.True(Play.Manager.ExecuteAction(stun, l.CombatPlayer, rat));
         Assert.True(Play.Manager.ExecuteAction(stun, l.CombatPlayer, rat));
         int health = l.Core.GetStats().currHealth;
-        Play.Fire(l, Play.Head());
+        Level.Fire(l, Play.Head());
         Assert.Equal(health, l.Core.GetStats().currHealth);
         Assert.Equal(1, rat.m_turnsStunned);
         var marker = l.TurnLabel.GetComponentsInChildren<Transform>().Single(t => t.name == "StunMarker");
@@ -141,7 +141,7 @@ public class CombatTests
         Play.Fight(1, l, prefab);
         var copy = Play.Manager.Enemies[0];
         float y = copy.transform.position.y;
-        Play.Fire(l, copy.Core.transform);
+        Level.Fire(l, copy.Core.transform);
         Assert.Equal(y + 1, copy.transform.position.y, 3);
         Host.Seconds(1.1f);
         Assert.Equal(y, copy.transform.position.y, 3);
@@ -157,7 +157,7 @@ public class CombatTests
         Play.Manager.m_combatEnded.AddListener(() => ended = true);
         Play.Sure(l.Dart.associatedSkill);
         Play.Weaken(Play.Manager.Enemies[0]);
-        Play.Fire(l, Play.Head());
+        Level.Fire(l, Play.Head());
         Assert.True(ended);
         Assert.False(l.CombatPlayer.gameObject.activeSelf);
         Assert.True(l.Controller.enabled);
@@ -171,7 +171,7 @@ public class CombatTests
         Play.Sure(l.Buckshot.associatedSkill);
         Play.Manager.Enemies.ToList().ForEach(Play.Weaken);
         l.CombatPlayer.SelectedItem = l.Buckshot;
-        Play.Fire(l, Play.Head(1));
+        Level.Fire(l, Play.Head(1));
         Assert.Empty(Play.Manager.Enemies);
         Assert.Empty(Host.Errors);
         Assert.Equal("Exploring", Host.ActionMap(l.Input));
@@ -186,7 +186,7 @@ public class CombatTests
         Play.Fight(1, l);
         Play.Weaken(l.CombatPlayer);
         Play.Sure(Play.Manager.Enemies[0].GetSkills().ToArray());
-        Play.Fire(l, Play.Head());
+        Level.Fire(l, Play.Head());
         Host.Seconds(2f);
         Assert.Equal(new object[] { 0 }, Host.ScenesLoaded);
         Assert.Empty(Host.Errors);
@@ -207,7 +207,7 @@ public class CombatTests
         Assert.True(l.Aiming.activeInHierarchy);
 
         l.CombatPlayer.AmmoBelt.RemoveItem(l.Dart, 10);
-        Play.Fire(l, Play.Head());
+        Level.Fire(l, Play.Head());
         Assert.Single(l.CombatPlayer.Pouch.Slots);
         Assert.Equal(l.Dart, l.CombatPlayer.SelectedItem);
         Play.UntilPlayerTurn(l);

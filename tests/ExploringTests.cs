@@ -14,7 +14,7 @@ public class ExploringTests
         var l = Play.Load();
         var player = l.Controller.transform;
         l.Trigger.gameObject.SetActive(false);
-        Play.Step(KeyCode.S);
+        Level.Step(KeyCode.S);
         Near(Vector3.zero, player.position);
         Assert.Contains("Obstáculo detectado: Wall", Host.Log);
 
@@ -29,12 +29,12 @@ public class ExploringTests
         Near(Vector3.forward, player.forward);
         Near(player.position, Camera.main.transform.position);
 
-        Play.Step(KeyCode.W);
+        Level.Step(KeyCode.W);
         Near(new Vector3(0, 0, 1), player.position);
         l.Key.tag = "Enemy";
-        Play.Step(KeyCode.W);
+        Level.Step(KeyCode.W);
         Near(new Vector3(0, 0, 2), player.position);
-        Play.Step(KeyCode.D);
+        Level.Step(KeyCode.D);
         Near(Vector3.right, player.forward);
         Near(Vector3.right, Camera.main.transform.forward);
 
@@ -52,22 +52,22 @@ public class ExploringTests
         l.Pickup.transform.position = new Vector3(-0.6f, 0, 2.5f);
         var chest = Level.Thing("Chest", new Vector3(0.6f, 0.6f, 2.5f), Interactable.InteractableType.Chest, "requiredKeyID", "blue");
         var twin = Level.Thing("Twin", new Vector3(-0.6f, 0.6f, 2.5f), Interactable.InteractableType.Key, "keyID", "red");
-        Play.Use(l.Door);
+        Level.Use(l.Door);
         Assert.Contains("Necesitas la llave correcta para abrir esta puerta.", Host.Log);
-        Play.Use(l.Key, click: true);
-        Play.Use(twin);
+        Level.Use(l.Key, click: true);
+        Level.Use(twin);
         Assert.True(l.Controller.HasKey("red"));
         Assert.Single(Host.Log, "Llave red recogida.");
         Assert.True(twin == null);
-        Play.Use(l.Door);
+        Level.Use(l.Door);
         Assert.Contains("Door ha sido abierto.", Host.Log);
-        Play.Use(chest);
+        Level.Use(chest);
         Assert.Contains("Necesitas la llave correcta para abrir este cofre.", Host.Log);
 
-        Play.Use(l.Pickup);
+        Level.Use(l.Pickup);
         Assert.Equal("{{Dart, 10}, EmptySlot, EmptySlot, EmptySlot}", l.Controller.Inventory.ToString());
         Assert.Equal(5, l.Pickup.amount);
-        Play.Use(l.Pickup);
+        Level.Use(l.Pickup);
         Assert.True(l.Pickup == null);
     }
 
@@ -190,7 +190,7 @@ public class ExploringTests
         Host.Box(end, Vector3.one, true);
         Host.Add<EndLevel>(end);
         end.SetActive(true);
-        Play.Step(KeyCode.W);
+        Level.Step(KeyCode.W);
         Assert.Equal(new object[] { 0 }, Host.ScenesLoaded);
         Assert.True(l.Controller == null);
     }

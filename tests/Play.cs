@@ -38,19 +38,6 @@ public static class Play
 
     public static Transform Head(int enemy = 0) => Part(Manager.Enemies[enemy], "Head").transform;
 
-    public static void Aim(Transform target)
-    {
-        Host.PointAt(target.position);
-        Host.Frame();
-    }
-
-    public static void Fire(Level level, Transform target)
-    {
-        Aim(target);
-        Host.Trigger(level.Input, "Fire");
-        Host.Frame();
-    }
-
     public static void Sure(params Skill[] skills)
     {
         foreach (var action in skills.SelectMany(s => s.actions)) { action.hitChance = 1f; }
@@ -64,26 +51,6 @@ public static class Play
     public static void UntilPlayerTurn(Level level)
     {
         for (int i = 0; i < 600 && level.TurnLabel.text != "-1"; i++) { Host.Frame(); }
-        Host.Frame();
-    }
-
-    /// <summary>Holds a key for one frame, then lets the move finish.</summary>
-    public static void Step(KeyCode key)
-    {
-        Host.Press(key);
-        Host.Frame();
-        Host.Release(key);
-        Host.Frame(100);
-    }
-
-    /// <summary>Puts the mouse on an object and presses E, or clicks the left button.</summary>
-    public static void Use(Component target, bool click = false)
-    {
-        Host.PointAt(target.transform.position);
-        if (click) { Host.MouseButton(0); }
-        else { Host.Press(KeyCode.E); }
-        Host.Frame();
-        Host.Release(KeyCode.E);
         Host.Frame();
     }
 
