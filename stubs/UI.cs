@@ -160,7 +160,6 @@ namespace UnityEngine.Events
     {
         [NonSerialized] List<UnityAction> m_calls = new List<UnityAction>();
         public void AddListener(UnityAction call) => m_calls.Add(call);
-        public void RemoveListener(UnityAction call) => m_calls.Remove(call);
 
         public void Invoke()
         {
@@ -174,7 +173,6 @@ namespace UnityEngine.Events
     {
         [NonSerialized] List<UnityAction<T0>> m_calls = new List<UnityAction<T0>>();
         public void AddListener(UnityAction<T0> call) => m_calls.Add(call);
-        public void RemoveListener(UnityAction<T0> call) => m_calls.Remove(call);
 
         public void Invoke(T0 arg0)
         {
@@ -248,14 +246,10 @@ namespace UnityEngine.InputSystem
 {
     public class InputAction
     {
-        public string name { get; internal set; }
-
         public struct CallbackContext
         {
-            internal InputAction m_action;
             internal object m_value;
             internal bool m_performed;
-            public InputAction action => m_action;
             public bool performed => m_performed;
             public T ReadValue<T>() where T : struct => m_value is T t ? t : default;
         }
