@@ -133,6 +133,9 @@ public class Aiming : MonoBehaviour
         // active.
         if (!ctx.performed || !gameObject.activeInHierarchy) { return; }
 
+        // Parts of an enemy killed since the selection was made are dropped from it.
+        m_selected.RemoveAll(sel => sel == null);
+
         if (m_selected.Count > 0)
         {
             // Only the first selected part is passed as the target, whatever the size of the

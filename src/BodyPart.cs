@@ -126,13 +126,17 @@ public class BodyPart : MonoBehaviour
 
     public void Sever()
     {
+        // A part already severed, with its subtree, is not counted again.
+        if(!gameObject.activeSelf)
+        return;
+
         // Only the root part has CEntity before Start, and Start sets it on all parts, so any
         // critical part notifies the entity here.
         if(isCritical && CEntity != null)
         CEntity.CritialPartDestroyed();
 
-        // Children are severed before this part is deactivated, so each critical descendant is
-        // counted once.
+        // Children are severed before this part is deactivated; those severed earlier return at
+        // once, so each critical descendant is counted once.
         foreach (BodyPart child in children)
         {
             child.Sever();

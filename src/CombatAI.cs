@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Decides an enemy's target part and skill; the owning entity is assigned when that enemy starts.
+/// Decides an enemy's target part and skill; the owning entity is assigned at the start of each of its turns.
 /// </summary>
 public abstract class CombatAI: ScriptableObject
 {

@@ -18,9 +18,8 @@ public class CombatEnemy : CombatEntity
     // Start is called before the first frame update
     void Start()
     {
-        // Base Start sets the core and critical count before the AI is bound to this entity.
+        // Base Start sets the core and critical count.
         base.Start();
-        m_ai.CEntity = this;
     }
     
     public override void StartTurn()
@@ -32,6 +31,8 @@ public class CombatEnemy : CombatEntity
             return;
         }
 
+        // Enemies may share one AI asset, so it is bound to this entity for its own turn.
+        m_ai.CEntity = this;
         m_targetBodyPart = m_ai.ChooseTarget();
         Skill skill = m_ai.ChooseSkill();
         // The chosen target must be set before UseSkill, which reads it.

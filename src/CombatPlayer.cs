@@ -143,6 +143,8 @@ public class CombatPlayer : CombatEntity {
 
     public void Reload()
     {
+        // Only ammo belt slots start a reload, so the picked item is the ammo to check from now on.
+        m_prevAmmo = SelectedItem;
         m_UIStateMachine.PopState(1);
         m_UIStateMachine.PushState(m_reloadState);
     }

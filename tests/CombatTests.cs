@@ -104,6 +104,25 @@ public class CombatTests
     }
 
     [Fact]
+    public void ASeveredCriticalIsCountedOnceWhicheverOrderItsSubtreeIsCut()
+    {
+        var l = Play.Load();
+        var beast = Host.Make("Beast", l.Prefabs.transform, false);
+        var prefab = Host.Add<CombatEnemy>(beast, "m_ai", ScriptableObject.CreateInstance<RandomCAI>(), "m_uiMarkerPoint", beast.transform);
+        var torso = Level.Part("Torso", beast.transform, Vector3.zero, false, 20, l.Bite);
+        Level.Part("Head", Level.Part("Neck", torso.transform, Vector3.up, false, 5).transform, Vector3.up, true, 5);
+        Level.Part("Heart", torso.transform, Vector3.right, true, 5);
+        beast.SetActive(true);
+        Play.Fight(1, l, prefab);
+        var cuts = new[] { "Head", "Neck", "Heart" }.Select(n => Play.Part(Play.Manager.Enemies[0], n)).ToList();
+        cuts[0].TakeDamage(5);
+        cuts[1].TakeDamage(5);
+        Assert.Single(Play.Manager.Enemies);
+        cuts[2].TakeDamage(5);
+        Assert.Empty(Play.Manager.Enemies);
+    }
+
+    [Fact]
     public void EnemyUsesASkillOnAPlayerPartUnlessStunned()
     {
         var l = Play.Fight();
@@ -127,6 +146,20 @@ public class CombatTests
         Assert.Equal(1, rat.m_turnsStunned);
         var marker = l.TurnLabel.GetComponentsInChildren<Transform>().Single(t => t.name == "StunMarker");
         Assert.Equal(Camera.main.WorldToScreenPoint(rat.UIMarkerPoint.position).x + 20, marker.position.x, 3);
+    }
+
+    [Fact]
+    public void EnemiesSharingOneAIAssetEachTakeTheirTurnAfterOneDies()
+    {
+        var l = Play.Fight(2);
+        Play.Sure(l.Dart.associatedSkill);
+        Play.Weaken(Play.Manager.Enemies[1]);
+        Level.Fire(l, Play.Head(1));
+        Play.UntilPlayerTurn(l);
+        Level.Fire(l, Play.Head());
+        Play.UntilPlayerTurn(l);
+        Assert.Empty(Host.Errors);
+        Assert.True(l.Aiming.activeInHierarchy);
     }
 
     [Fact]
@@ -175,6 +208,22 @@ public class CombatTests
         Assert.Empty(Play.Manager.Enemies);
         Assert.Empty(Host.Errors);
         Assert.Equal("Exploring", Host.ActionMap(l.Input));
+    }
+
+    [Fact]
+    public void AWholeSideFireAfterAKillHitsTheEnemiesLeft()
+    {
+        var l = Play.Fight(2);
+        Play.Sure(l.Buckshot.associatedSkill);
+        var left = Play.Manager.Enemies[1];
+        var head = Play.Head(1);
+        Play.Weaken(Play.Manager.Enemies[0]);
+        l.CombatPlayer.SelectedItem = l.Buckshot;
+        Level.Fire(l, head);
+        Play.UntilPlayerTurn(l);
+        int health = left.Core.GetStats().currHealth;
+        Level.Fire(l, head);
+        Assert.True(left.Core.GetStats().currHealth < health);
     }
 
     [Fact]
@@ -237,33 +286,48 @@ public class CombatTests
         Assert.False(arm.GetComponent<Button>().interactable);
     }
 
+    /// <summary>Opens the pouch, clicks an ammo belt slot and presses Reload when the sweep reaches press.</summary>
+    static void Reload(Level l, float press, string notifier)
+    {
+        var slider = l.Slider.GetComponent<Slider>();
+        Host.Trigger(l.Input, "Pouch");
+        Host.Click(Play.Slots(l.AmmoRenderer)[0].gameObject);
+        Assert.True(l.ReloadingState.activeInHierarchy);
+        float before = slider.value;
+        Host.Frame(10);
+        Assert.Equal(before, slider.value);
+        Host.Frame(6);
+        while (slider.value < press) { Host.Frame(); }
+        Host.Trigger(l.Input, "Reload");
+        Assert.Contains(l.ReloadingState.GetComponentsInChildren<Transform>(), t => t.name == notifier);
+        Host.Seconds(0.3f);
+    }
+
     [Fact]
     public void ReloadSucceedsInsideTheMarkedWindowAndFailsOutside()
     {
         var l = Play.Fight();
-        var slider = l.Slider.GetComponent<Slider>();
-        bool Shown(string notifier) => l.ReloadingState.GetComponentsInChildren<Transform>().Any(t => t.name == notifier);
-        void Reload(float press, string notifier)
-        {
-            Host.Trigger(l.Input, "Pouch");
-            Host.Click(Play.Slots(l.AmmoRenderer)[0].gameObject);
-            Assert.True(l.ReloadingState.activeInHierarchy);
-            float before = slider.value;
-            Host.Frame(10);
-            Assert.Equal(before, slider.value);
-            Host.Frame(6);
-            while (slider.value < press) { Host.Frame(); }
-            Host.Trigger(l.Input, "Reload");
-            Assert.True(Shown(notifier));
-            Host.Seconds(0.3f);
-        }
-
         Assert.Equal(40f, l.Marker.sizeDelta.x);
-        Reload(0.82f, "Success");
+        Reload(l, 0.82f, "Success");
         Assert.True(l.Aiming.activeInHierarchy);
         Assert.Equal("", l.TurnLabel.text);
-        Reload(0.3f, "Failure");
+        Reload(l, 0.3f, "Failure");
         Assert.Equal("0", l.TurnLabel.text);
+    }
+
+    [Fact]
+    public void AnAmmoPickedAfterRunningOutStaysSelectedAndFires()
+    {
+        var l = Play.Fight();
+        l.CombatPlayer.SelectedItem = l.Buckshot;
+        l.CombatPlayer.AmmoBelt.RemoveItem(l.Buckshot, 4);
+        Level.Fire(l, Play.Head());
+        Play.UntilPlayerTurn(l);
+        Assert.True(l.InventoryState.activeInHierarchy);
+        Reload(l, 0.82f, "Success");
+        Assert.True(l.Aiming.activeInHierarchy);
+        Level.Fire(l, Play.Head());
+        Assert.Equal(9, l.CombatPlayer.AmmoBelt.Slots[0].amount);
     }
 
     [Theory]
