@@ -16,7 +16,8 @@ public class InvItem : MonoBehaviour, IPointerClickHandler
     /// invID names the source: 0 is the overworld inventory, 1 the ammo belt and any other value
     /// the pouch. A left click from 0 only moves items tagged "usable": "ammo" items go to the belt
     /// and the rest go to the pouch one unit at a time. From the belt the whole stack returns to
-    /// the inventory, and from the pouch one unit returns.
+    /// the inventory, and from the pouch one unit returns; what the inventory cannot take stays in
+    /// the source.
     /// </summary>
     public void OnPointerClick(PointerEventData eventData)
     {
@@ -67,21 +68,21 @@ public class InvItem : MonoBehaviour, IPointerClickHandler
 
                     // If ammo belt clicked
                     case 1:
-                        // Give the rest of the belt as excess amount to this var as reference
-                        int e = slot.amount - ammoBelt.RemoveItem(slot.item, slot.amount);
+                        // Try to transfer the whole stack; e is what the inventory took
+                        int e = slot.amount - inventory.AddItem(slot.item, slot.amount);
 
-                        // Insert in destination inventory the amount removed from the furst inventory
-                        inventory.AddItem(slot.item, e);
+                        // Only that amount leaves the belt
+                        ammoBelt.RemoveItem(slot.item, e);
                         break;
 
                     // If pouch clicked
                     default:
 
                         // Transfer items
-                        int e_1 = 1 - pouch.RemoveItem(slot.item, 1);
+                        int e_1 = 1 - inventory.AddItem(slot.item, 1);
 
                         // Delete the right amount
-                        inventory.AddItem(slot.item, e_1);
+                        pouch.RemoveItem(slot.item, e_1);
                         break;
                 }
 

@@ -80,9 +80,10 @@ public class Inventory
                     {
                         addAmount -= spaceInSlot;
                         slot.Add(spaceInSlot);
-                        if (!repeatingSlots) return addAmount;
                     }
                 }
+                // Without repeating slots a full slot of the item still ends the adding.
+                if (!repeatingSlots) return addAmount;
             }
         }
 

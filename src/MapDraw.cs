@@ -257,9 +257,11 @@ public class MapDraw : MonoBehaviour, IPointerClickHandler
         float adjustedX = Mathf.Clamp(localPosition.x, 0, PivotXRectTransform);
         float adjustedY = Mathf.Clamp(localPosition.y, 0, PivotYRectTransform);
 
-        adjustedX = Mathf.Clamp(adjustedX, 0, PivotXRectTransform);
+        // The last pixel column and row are width - 1 and height - 1, so the right and bottom
+        // edges are kept inside them.
+        adjustedX = Mathf.Clamp(adjustedX, 0, PivotXRectTransform - 1);
         // Flips y so that 0 is the top edge, matching the pixel lists built in Start.
-        adjustedY = PivotYRectTransform - Mathf.Clamp(adjustedY, 0, PivotYRectTransform);
+        adjustedY = PivotYRectTransform - Mathf.Clamp(adjustedY, 1, PivotYRectTransform);
 
         Tile HoveredTile = GetTileByPixelCoords((int)adjustedX, (int)adjustedY);
         Vector2Int Middle = HoveredTile.m_Center;

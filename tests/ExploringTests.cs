@@ -68,7 +68,16 @@ public class ExploringTests
         Assert.Equal("{{Dart, 10}, EmptySlot, EmptySlot, EmptySlot}", l.Controller.Inventory.ToString());
         Assert.Equal(5, l.Pickup.amount);
         Level.Use(l.Pickup);
+        Assert.True(l.Pickup != null && l.Pickup.amount == 5);
+        l.Controller.Inventory.RemoveItem(l.Dart, 10);
+        Level.Use(l.Pickup);
         Assert.True(l.Pickup == null);
+    }
+
+    static void ClickSlot(Level l, int renderer, Item item, PointerEventData.InputButton button = PointerEventData.InputButton.Left)
+    {
+        Host.Click(Play.Slots(l.OverworldRenderers[renderer]).First(s => s.CurrentSlot.item == item).gameObject, button);
+        Host.Frame();
     }
 
     [Fact]
@@ -82,22 +91,17 @@ public class ExploringTests
         l.Dart.sprite = new Sprite();
         Host.Trigger(l.Input, "Inventory");
         Assert.Equal(4, l.OverworldRenderers[0].transform.childCount);
-        void Click(int renderer, Item item, PointerEventData.InputButton button = PointerEventData.InputButton.Left)
-        {
-            Host.Click(Play.Slots(l.OverworldRenderers[renderer]).First(s => s.CurrentSlot.item == item).gameObject, button);
-            Host.Frame();
-        }
 
-        Click(0, l.Dart);
+        ClickSlot(l, 0, l.Dart);
         Assert.Equal("{{Dart, 4}, {Rat bomb, 2}, EmptySlot, EmptySlot}", inventory.ToString());
         Assert.Equal("{{Dart, 10}, {Buckshot, 5}}", belt.ToString());
-        Click(0, l.RatBomb);
+        ClickSlot(l, 0, l.RatBomb);
         Assert.Equal(3, pouch.Slots.Count);
-        Click(1, l.Buckshot);
+        ClickSlot(l, 1, l.Buckshot);
         Assert.Equal("{{Dart, 4}, {Rat bomb, 1}, {Buckshot, 5}, EmptySlot}", inventory.ToString());
         Assert.Equal(new[] { "Dart", "Rat bomb", "Buckshot" }, Play.Slots(l.OverworldRenderers[0]).Select(Play.Text));
 
-        Click(0, l.Dart, PointerEventData.InputButton.Right);
+        ClickSlot(l, 0, l.Dart, PointerEventData.InputButton.Right);
         Assert.False(inventory.CheckItem(l.Dart));
         var drop = Object.FindObjectOfType<UpAndDown>().GetComponent<Interactable>();
         Assert.Equal((l.Dart, 4), (drop.item, drop.amount));
@@ -107,6 +111,22 @@ public class ExploringTests
         Host.Frame(30);
         Assert.InRange(sprite.transform.localPosition.y, 0.04f, 0.06f);
         Assert.True(Vector3.Angle(sprite.transform.forward, Camera.main.transform.position - sprite.transform.position) < 1f);
+    }
+
+    [Fact]
+    public void MovesBackFromTheBeltOrPouchLeaveWhatTheInventoryCannotTake()
+    {
+        var l = Play.Load();
+        var (inventory, belt, pouch) = (l.Controller.Inventory, l.CombatPlayer.AmmoBelt, l.CombatPlayer.Pouch);
+        inventory.AddItem(l.Buckshot, 2);
+        inventory.AddItem(l.RatBomb, 10);
+        belt.AddItem(l.Buckshot, 5);
+        Host.Trigger(l.Input, "Inventory");
+        ClickSlot(l, 1, l.Buckshot);
+        ClickSlot(l, 2, l.RatBomb);
+        Assert.Equal("{{Buckshot, 10}, {Rat bomb, 10}, EmptySlot, EmptySlot}", inventory.ToString());
+        Assert.Equal("{{Dart, 10}, {Buckshot, 2}}", belt.ToString());
+        Assert.Equal(2, pouch.Slots.Count);
     }
 
     static T Guard<T>(Vector3 at, Vector3 facing, params object[] fields) where T : Component

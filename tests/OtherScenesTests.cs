@@ -113,20 +113,35 @@ public class OtherScenesTests
         return map;
     }
 
+    static void ClickMap(MapDraw map, Vector2 click, Vector2 centre)
+    {
+        Host.Click(map.gameObject, position: click);
+        Host.Frame();
+        var markers = map.GetComponentsInChildren<RectTransform>();
+        Assert.Equal(centre, markers[markers.Length - 1].anchoredPosition);
+    }
+
     [Fact]
     public void AMapClickMarksTheCentreOfTheClickedTile()
     {
         var map = Map();
-        foreach (var (click, centre) in new[] { (new Vector2(110, 180), new Vector2(12, -12)), (new Vector2(50, 150), new Vector2(12, -62)) })
-        {
-            Host.Click(map.gameObject, position: click);
-            Host.Frame();
-            var markers = map.GetComponentsInChildren<RectTransform>();
-            Assert.Equal(centre, markers[markers.Length - 1].anchoredPosition);
-        }
+        ClickMap(map, new Vector2(110, 180), new Vector2(12, -12));
+        ClickMap(map, new Vector2(50, 150), new Vector2(12, -62));
         Assert.True(map.GetTileByTileCoords(0, 0).m_drew);
         Assert.True(map.GetTileByTileCoords(0, 2).m_drew);
         Assert.False(map.GetTileByTileCoords(2, 0).m_drew);
+    }
+
+    [Fact]
+    public void AMapClickOnTheBottomRowOrRightEdgeLandsInTheEdgeTiles()
+    {
+        var map = Map();
+        ClickMap(map, new Vector2(110, 100), new Vector2(12, -87));
+        ClickMap(map, new Vector2(200, 180), new Vector2(87, -12));
+        Assert.True(map.GetTileByTileCoords(0, 3).m_drew && map.GetTileByTileCoords(3, 0).m_drew);
+        var corner = map.GetTileByTileCoords(0, 0);
+        Assert.False(corner.m_drew);
+        Assert.Equal(625, corner.m_Pixels.Count);
     }
 
     [Fact]
@@ -229,6 +244,15 @@ public class OtherScenesTests
         single.RemoveItem(rat, 2);
         Assert.Equal(2, single.AddItem(rat, 4));
         Assert.Equal("{{Rat, 5}, EmptySlot, EmptySlot}", single.ToString());
+    }
+
+    [Fact]
+    public void ANonRepeatingInventoryReturnsWhatItsFullSlotCannotTake()
+    {
+        var rat = Rat("Rat");
+        var single = new Inventory(4, 3, false);
+        Assert.Equal((0, 1, 1), (single.AddItem(rat, 2), single.AddItem(rat, 3), single.AddItem(rat, 1)));
+        Assert.Equal("{{Rat, 4}, EmptySlot, EmptySlot}", single.ToString());
     }
 
     [Fact]
