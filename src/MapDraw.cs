@@ -265,6 +265,11 @@ public class MapDraw : MonoBehaviour, IPointerClickHandler
 
         Tile HoveredTile = GetTileByPixelCoords((int)adjustedX, (int)adjustedY);
         Vector2Int Middle = HoveredTile.m_Center;
+        // A tile already drawn, or a click while the ray is off the map, spawns no marker.
+        if (HoveredTile.m_drew || !this.CanBeDrawnOn)
+        {
+            return;
+        }
         SpawnTile(Middle, this.CanBeDrawnOn);
         // This changes a copy of the struct, so the next line has to store it back.
         HoveredTile.m_drew = true;

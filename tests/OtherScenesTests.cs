@@ -101,6 +101,9 @@ public class OtherScenesTests
     static MapDraw Map()
     {
         var camera = MainCamera();
+        var board = Host.Make("Board", tag: "MapDraw");
+        board.transform.position = new Vector3(0, 0, 10);
+        Host.Box(board, new Vector3(1000, 1000, 1));
         var canvas = Host.Make("Canvas", null, true, ui: true);
         var image = (RectTransform)Host.Make("Map", canvas.transform, false, ui: true).transform;
         image.position = new Vector3(100, 100, 0);
