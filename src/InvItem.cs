@@ -57,10 +57,10 @@ public class InvItem : MonoBehaviour, IPointerClickHandler
                             else
                             {
                                 // Try to transfer item
-                                int r = 1 - pouch.AddItem(slot.item, 1);
+                                int movedToPouch = 1 - pouch.AddItem(slot.item, 1);
 
                                 // Delete them in the original inventory
-                                inventory.RemoveItem(slot.item, r);
+                                inventory.RemoveItem(slot.item, movedToPouch);
                             }
                         }
 
@@ -68,21 +68,21 @@ public class InvItem : MonoBehaviour, IPointerClickHandler
 
                     // If ammo belt clicked
                     case 1:
-                        // Try to transfer the whole stack; e is what the inventory took
-                        int e = slot.amount - inventory.AddItem(slot.item, slot.amount);
+                        // Try to transfer the whole stack
+                        int takenFromBelt = slot.amount - inventory.AddItem(slot.item, slot.amount);
 
                         // Only that amount leaves the belt
-                        ammoBelt.RemoveItem(slot.item, e);
+                        ammoBelt.RemoveItem(slot.item, takenFromBelt);
                         break;
 
                     // If pouch clicked
                     default:
 
                         // Transfer items
-                        int e_1 = 1 - inventory.AddItem(slot.item, 1);
+                        int takenFromPouch = 1 - inventory.AddItem(slot.item, 1);
 
                         // Delete the right amount
-                        pouch.RemoveItem(slot.item, e_1);
+                        pouch.RemoveItem(slot.item, takenFromPouch);
                         break;
                 }
 
