@@ -123,15 +123,14 @@ public class MapDraw : MonoBehaviour, IPointerClickHandler
                         int pixelX = (int)(i * m_PictureSizeX) + x;
                         int pixelY = (int)(j * m_PictureSizeY) + y;
 
-                        Vector2Int Temp = new Vector2Int(pixelX, pixelY);
-                        newTile.m_Pixels.Add(Temp);
+                        newTile.m_Pixels.Add(new Vector2Int(pixelX, pixelY));
                     }
 
                 }
                 // Centre pixel. With tile size 20, tile (1, 0) has its centre at (30, 10).
-                int x2 = (int)(i * m_PictureSizeX + m_PictureSizeX / 2);
-                int y2 = (int)(j * m_PictureSizeY + m_PictureSizeY / 2);
-                newTile.m_Center = new Vector2Int(x2, y2);
+                int centerX = (int)(i * m_PictureSizeX + m_PictureSizeX / 2);
+                int centerY = (int)(j * m_PictureSizeY + m_PictureSizeY / 2);
+                newTile.m_Center = new Vector2Int(centerX, centerY);
                 newTile.m_tileCoords = new Vector2Int(i, j);
                 m_TileList[j].Add(newTile);
 
@@ -160,26 +159,26 @@ public class MapDraw : MonoBehaviour, IPointerClickHandler
 
 
         // we have to invert it (reasons unknown)
-        Vector3 Temp = new Vector3(pos.x, pos.y, 0);
+        Vector3 Position = new Vector3(pos.x, pos.y, 0);
         // Y grows downward in pixel space, while anchoredPosition grows upward.
-        Temp.y *= -1;
+        Position.y *= -1;
 
-        GameObject spawnedtile = Instantiate(this.Tile, Vector3.zero, Quaternion.Euler(0f, 0f, 0f), this.Parent);
-        spawnedtile.GetComponent<RectTransform>().anchoredPosition = Temp;
+        GameObject spawnedtile = Instantiate(this.Tile, Vector3.zero, Quaternion.identity, this.Parent);
+        spawnedtile.GetComponent<RectTransform>().anchoredPosition = Position;
     }
     /// <summary>
     /// Scans every tile. A pixel outside the grid returns (0,0).
     /// </summary>
     public Vector2Int GetCenterByPixel(int XCoord, int YCoord)
     {
-        Vector2Int Temp = new Vector2Int(XCoord, YCoord);
+        Vector2Int Pixel = new Vector2Int(XCoord, YCoord);
         for (int j = 0; j < m_TileMapSize; j++)
         {
 
             for (int i = 0; i < m_TileMapSize; i++)
             {
 
-                if (m_TileList[j][i].m_Pixels.Contains(Temp))
+                if (m_TileList[j][i].m_Pixels.Contains(Pixel))
                 {
                     return m_TileList[j][i].m_Center;
 
@@ -201,14 +200,14 @@ public class MapDraw : MonoBehaviour, IPointerClickHandler
 
     public Tile GetTileByPixelCoords(int XCoord, int YCoord)
     {
-        Vector2Int Temp = new Vector2Int(XCoord, YCoord);
+        Vector2Int Pixel = new Vector2Int(XCoord, YCoord);
 
 
         for (int j = 0; j < m_TileMapSize; j++)
         {
             for (int i = 0; i < m_TileMapSize; i++)
             {
-                if (m_TileList[j][i].m_Pixels.Contains(Temp))
+                if (m_TileList[j][i].m_Pixels.Contains(Pixel))
                 {
                     return m_TileList[j][i];
 
@@ -250,18 +249,18 @@ public class MapDraw : MonoBehaviour, IPointerClickHandler
         {
             return;
         }
-        float PivotXRectTransform = MapImage.rect.width;
-        float PivotYRectTransform = MapImage.rect.height;
+        float RectWidth = MapImage.rect.width;
+        float RectHeight = MapImage.rect.height;
         // Adjust the coordinates to be relative to the top-left corner of the RectTransform
 
-        float adjustedX = Mathf.Clamp(localPosition.x, 0, PivotXRectTransform);
-        float adjustedY = Mathf.Clamp(localPosition.y, 0, PivotYRectTransform);
+        float adjustedX = Mathf.Clamp(localPosition.x, 0, RectWidth);
+        float adjustedY = Mathf.Clamp(localPosition.y, 0, RectHeight);
 
         // The last pixel column and row are width - 1 and height - 1, so the right and bottom
         // edges are kept inside them.
-        adjustedX = Mathf.Clamp(adjustedX, 0, PivotXRectTransform - 1);
+        adjustedX = Mathf.Clamp(adjustedX, 0, RectWidth - 1);
         // Flips y so that 0 is the top edge, matching the pixel lists built in Start.
-        adjustedY = PivotYRectTransform - Mathf.Clamp(adjustedY, 1, PivotYRectTransform);
+        adjustedY = RectHeight - Mathf.Clamp(adjustedY, 1, RectHeight);
 
         Tile HoveredTile = GetTileByPixelCoords((int)adjustedX, (int)adjustedY);
         Vector2Int Middle = HoveredTile.m_Center;
