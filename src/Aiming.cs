@@ -73,9 +73,9 @@ public class Aiming : MonoBehaviour
                 var target = PossibleTarget.BodyPart;
                 // Starting from BodyPart, the action with the largest PossibleTarget value decides
                 // how much is selected. An item with no actions selects a single part.
-                foreach (var item in m_player.SelectedItem.associatedSkill.actions)
+                foreach (var action in m_player.SelectedItem.associatedSkill.actions)
                 {
-                    target = (PossibleTarget)Mathf.Max((int)target, (int)item.possibleTarget);
+                    target = (PossibleTarget)Mathf.Max((int)target, (int)action.possibleTarget);
                 }
 
                 switch (target)
@@ -102,9 +102,9 @@ public class Aiming : MonoBehaviour
                         break;
                 }
 
-                foreach (var item in m_selected)
+                foreach (var selectable in m_selected)
                 {
-                    item.Selected();
+                    selectable.Selected();
                 }
             }
         }

@@ -51,10 +51,10 @@ public class PlayerController : MonoBehaviour
     /// </summary>
     public void Move(InputAction.CallbackContext Ctx)
     {
-        Vector2 Temp = Ctx.ReadValue<Vector2>();
-        this.MovingDir = Temp;
+        Vector2 Stick = Ctx.ReadValue<Vector2>();
+        this.MovingDir = Stick;
 
-        this.RotationDir = new Vector3(0, Temp.x,0);
+        this.RotationDir = new Vector3(0, Stick.x,0);
     }
 
     /// <summary>
