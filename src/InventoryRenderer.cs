@@ -32,7 +32,7 @@ public class InventoryRenderer : MonoBehaviour
             }
             else
             {
-                var instance = Instantiate(emptySlotPrefab, transform);
+                Instantiate(emptySlotPrefab, transform);
             }
         }
     }

@@ -65,7 +65,7 @@ public class OW_InventoryRenderer : MonoBehaviour
             }
             else
             {
-                var instance = Instantiate(m_emptySlotPrefab, transform);
+                Instantiate(m_emptySlotPrefab, transform);
             }
         }
     }

@@ -39,6 +39,6 @@ public class UpAndDown : MonoBehaviour
 
         m_toAnimate.localPosition = new Vector3(0, pos, 0);
         // Turns toward the camera every frame.
-        m_toAnimate.transform.LookAt(Camera.main.transform.position);
+        m_toAnimate.LookAt(Camera.main.transform.position);
     }
 }
