@@ -67,7 +67,7 @@ public class ReloadingState : MonoBehaviour
                 }
                 break;
 
-            // If 0 to 1 time compees,reset values adn enter cooldown stur
+            // If the 0 to 1 time completes, reset values and enter cooldown state
             case Status.ZeroToOne:
                 m_slider.value = m_timer;
 
